@@ -359,4 +359,26 @@ sealed partial class MoreFlora : BaseUnityPlugin
         }
         return orig(self, type);
     }
+
+    private static bool StayOutOfTerrainIcon_AllowedTile(On.ArenaBehaviors.SandboxEditor.StayOutOfTerrainIcon.orig_AllowedTile orig, ArenaBehaviors.SandboxEditor.StayOutOfTerrainIcon self, Vector2 tst)
+    {
+        // A shell has no gravity and breaks once pushed 15 from its anchor, so terrain beside its tile
+        // would push it out and break it; it may only go where no tile around it is solid.
+        if (self.iconData.itemType == AbstractObjectType.WalnutShell)
+        {
+            IntVector2 tile = self.room.GetTilePosition(tst);
+            for (int x = -1; x <= 1; x++)
+            {
+                for (int y = -1; y <= 1; y++)
+                {
+                    if (self.room.GetTile(tile.x + x, tile.y + y).Solid)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+        return orig(self, tst);
+    }
 }
