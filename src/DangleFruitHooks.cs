@@ -267,8 +267,8 @@ internal static class DangleFruitHooks
 			self.segs = new Vector2[Math.Max(1, (int)(self.ropeLength / 10f)), 3];
 			for (int i = 0; i < self.segs.GetLength(0); i++)
 			{
-				// With a single segment this divides 0 by 0 and yields NaN.
-				float f = (float)i / (float)(self.segs.GetLength(0) - 1);
+				// A single segment starts at the anchor instead of dividing 0 by 0.
+				float f = (float)i / (float)Math.Max(1, self.segs.GetLength(0) - 1);
 				self.segs[i, 0] = Vector2.Lerp(self.stuckPos, fruitPos, f);
 				self.segs[i, 1] = self.segs[i, 0];
 			}
