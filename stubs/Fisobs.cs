@@ -80,7 +80,7 @@ namespace Fisobs.Core
 					return;
 				}
 				Room room = self.game.cameras[0].room;
-				EntitySaveData saveData = new(fisob.Type, placedIconData.ID, room.GetWorldCoordinate(placedIconData.pos), "");
+				EntitySaveData saveData = new(placedIconData.ID, room.GetWorldCoordinate(placedIconData.pos));
 				AbstractPhysicalObject obj = fisob.Parse(self.game.world, saveData, fisob.SandboxUnlocks.FirstOrDefault(unlock => unlock.Data == placedIconData.data.intData));
 				room.abstractRoom.AddEntity(obj);
 				obj.RealizeInRoom();
@@ -109,16 +109,12 @@ namespace Fisobs.Core
 
 	public readonly struct EntitySaveData
 	{
-		public readonly AbstractPhysicalObject.AbstractObjectType Type;
 		public readonly EntityID ID;
 		public readonly WorldCoordinate Pos;
-		public readonly string CustomData;
-		public EntitySaveData(AbstractPhysicalObject.AbstractObjectType type, EntityID id, WorldCoordinate pos, string customData)
+		public EntitySaveData(EntityID id, WorldCoordinate pos)
 		{
-			Type = type;
 			ID = id;
 			Pos = pos;
-			CustomData = customData;
 		}
 	}
 }

@@ -54,12 +54,8 @@ public static class ModManager
 	}
 
 	// Enables the mod in a folder, named by the id in its modinfo.json.
-	public static Mod LoadMod(string path)
-	{
-		Mod mod = new() { id = Regex.Match(File.ReadAllText(Path.Combine(path, "modinfo.json")), "\"id\"\\s*:\\s*\"([^\"]*)\"").Groups[1].Value, path = path };
-		ActiveMods.Add(mod);
-		return mod;
-	}
+	public static void LoadMod(string path) =>
+		ActiveMods.Add(new Mod { id = Regex.Match(File.ReadAllText(Path.Combine(path, "modinfo.json")), "\"id\"\\s*:\\s*\"([^\"]*)\"").Groups[1].Value, path = path });
 }
 
 public static class AssetManager

@@ -184,12 +184,9 @@ public class Spear : Weapon
 
 public interface IPlayerEdible
 {
-	int BitesLeft { get; }
 	int FoodPoints { get; }
 	bool Edible { get; }
-	bool AutomaticPickUp { get; }
 	void BitByPlayer(Creature.Grasp grasp, bool eu);
-	void ThrowByPlayer();
 }
 
 public class Creature : PhysicalObject
@@ -226,7 +223,7 @@ public class Creature : PhysicalObject
 
 public class Player : Creature
 {
-	public enum ObjectGrabability { CantGrab, OneHand, BigOneHand, TwoHands, Drag }
+	public enum ObjectGrabability { CantGrab, OneHand, BigOneHand }
 
 	public int FoodInStomach, quarterFoodPoints;
 	public Player(AbstractPhysicalObject abstractPhysicalObject) : base(abstractPhysicalObject) { }
@@ -461,11 +458,8 @@ public class DangleFruit : PlayerCarryableItem, IDrawable, IPlayerEdible
 			Destroy();
 		}
 	}
-	public int BitesLeft => bites;
 	public int FoodPoints => 1;
 	public bool Edible => true;
-	public bool AutomaticPickUp => true;
-	public void ThrowByPlayer() { }
 
 	public void InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam) => On.DangleFruit._InitiateSprites.Call(this, sLeaser, rCam);
 	internal void orig_InitiateSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam)
