@@ -60,9 +60,14 @@ public static class Host
 		}
 		foreach (RoomCamera.SpriteLeaser sLeaser in game.cameras[0].spriteLeasers)
 		{
-			string name = sLeaser.drawableObject is PhysicalObject obj ? obj.GetType().Name + " " + obj.abstractPhysicalObject.type + " at " + obj.firstChunk.pos : sLeaser.drawableObject.GetType().Name;
-			string at = sLeaser.drawableObject is CosmeticSprite sprite ? " at " + sprite.pos : sLeaser.drawableObject is DangleFruit.Stalk stalk ? " from " + stalk.stuckPos + (stalk.fruit != null ? " holding its fruit" : "") : "";
-			Console.WriteLine(name + at + ": " + string.Join(" ", sLeaser.sprites.Select(s => s.element.name)));
+			string drawn = sLeaser.drawableObject switch
+			{
+				PhysicalObject obj => $"{obj.GetType().Name} {obj.abstractPhysicalObject.type} at {obj.firstChunk.pos}",
+				DangleFruit.Stalk stalk => $"Stalk from {stalk.stuckPos}" + (stalk.fruit != null ? " holding its fruit" : ""),
+				CosmeticSprite sprite => $"{sprite.GetType().Name} at {sprite.pos}",
+				IDrawable other => other.GetType().Name,
+			};
+			Console.WriteLine(drawn + ": " + string.Join(" ", sLeaser.sprites.Select(s => s.element.name)));
 		}
 	}
 }
