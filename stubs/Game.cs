@@ -346,7 +346,11 @@ public class Room
 	public Tile GetTile(IntVector2 pos) => GetTile(pos.x, pos.y);
 	public Tile GetTile(Vector2 pos) => GetTile(GetTilePosition(pos));
 	public IntVector2 GetTilePosition(Vector2 pos) => new(Mathf.FloorToInt(pos.x / 20f), Mathf.FloorToInt(pos.y / 20f));
-	public WorldCoordinate GetWorldCoordinate(Vector2 pos) => new(abstractRoom.index, GetTilePosition(pos).x, GetTilePosition(pos).y, -1);
+	public WorldCoordinate GetWorldCoordinate(Vector2 pos)
+	{
+		IntVector2 tile = GetTilePosition(pos);
+		return new WorldCoordinate(abstractRoom.index, tile.x, tile.y, -1);
+	}
 	public Vector2 MiddleOfTile(WorldCoordinate pos) => new(pos.x * 20f + 10f, pos.y * 20f + 10f);
 	public FloatRect TileRect(IntVector2 pos) => new(pos.x * 20f, pos.y * 20f, pos.x * 20f + 20f, pos.y * 20f + 20f);
 	public float Darkness(Vector2 pos) => darkness;
