@@ -249,14 +249,10 @@ sealed partial class MoreFlora : BaseUnityPlugin
                         {
                             flag = true;
                         }
-                        if (flag && self.roomSettings.placedObjects[j].active)
+                        // Objects already brought into this room by a warp are skipped so they
+                        // are not duplicated.
+                        if (flag && self.roomSettings.placedObjects[j].active && !self.CheckForWarpedObjects(j))
                         {
-                            // Objects already brought into this room by a warp are skipped so they
-                            // are not duplicated.
-                            if (self.CheckForWarpedObjects(j))
-                            {
-                                continue;
-                            }
                             // In story mode an item already eaten in this save is not respawned;
                             // other sessions always spawn it.
                             if (self.roomSettings.placedObjects[j].type == PlacedObjectType.Walnut && (!(self.game.session is StoryGameSession) || !(self.game.session as StoryGameSession).saveState.ItemConsumed(self.world, false, self.abstractRoom.index, j)))
