@@ -529,6 +529,7 @@ namespace MoreFlora
                         }
                     }
                     Random.state = state;
+                    this.initialized = true;
                 }
                 sLeaser.sprites = new FSprite[this.positions.GetLength(0) + 1];
                 sLeaser.sprites[0] = new FSprite("Futile_White", true);
