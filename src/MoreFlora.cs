@@ -86,32 +86,32 @@ sealed partial class MoreFlora : BaseUnityPlugin
     {
         try
         {
-            string[] array = System.Text.RegularExpressions.Regex.Split(objString, "<oA>");
+            string[] fields = System.Text.RegularExpressions.Regex.Split(objString, "<oA>");
             int rippleLayer = 0;
             EntityID id;
-            if (array[0].Contains("<oB>"))
+            if (fields[0].Contains("<oB>"))
             {
                 // A "<oB>" suffix on the ID field carries the ripple layer, e.g. "ID.5.12<oB>1"
                 // gives layer 1; without it the layer stays 0.
-                string[] fuck = System.Text.RegularExpressions.Regex.Split(array[0], "<oB>");
-                id = EntityID.FromString(fuck[0]);
-                rippleLayer = int.Parse(fuck[1], NumberStyles.Any, CultureInfo.InvariantCulture);
+                string[] idAndLayer = System.Text.RegularExpressions.Regex.Split(fields[0], "<oB>");
+                id = EntityID.FromString(idAndLayer[0]);
+                rippleLayer = int.Parse(idAndLayer[1], NumberStyles.Any, CultureInfo.InvariantCulture);
             }
             else
             {
-                id = EntityID.FromString(array[0]);
+                id = EntityID.FromString(fields[0]);
             }
             // The false argument looks up the name without registering it, so unknown type strings
             // do not add new enum entries.
-            AbstractPhysicalObject.AbstractObjectType abstractObjectType = new AbstractPhysicalObject.AbstractObjectType(array[1], false);
-            WorldCoordinate pos = WorldCoordinate.FromString(array[2]);
+            AbstractPhysicalObject.AbstractObjectType abstractObjectType = new AbstractPhysicalObject.AbstractObjectType(fields[1], false);
+            WorldCoordinate pos = WorldCoordinate.FromString(fields[2]);
             AbstractPhysicalObject abstractPhysicalObject = null;
             if (abstractObjectType == AbstractObjectType.WalnutShell)
             {
                 abstractPhysicalObject = new AbstractConsumable(world, abstractObjectType, null, pos, id,
-                int.Parse(array[3], NumberStyles.Any, CultureInfo.InvariantCulture),
-                int.Parse(array[4], NumberStyles.Any, CultureInfo.InvariantCulture), null);
-                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 5);
+                int.Parse(fields[3], NumberStyles.Any, CultureInfo.InvariantCulture),
+                int.Parse(fields[4], NumberStyles.Any, CultureInfo.InvariantCulture), null);
+                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 5);
             }
             else if (abstractObjectType == AbstractObjectType.DepthsFruit)
             {
@@ -119,19 +119,19 @@ sealed partial class MoreFlora : BaseUnityPlugin
                 // placed-object index, field 5 is "1" when the stalk was already picked, and any
                 // extra fields start at 6.
                 abstractPhysicalObject = new DangleFruit.AbstractDangleFruit(world, null, pos, id,
-                int.Parse(array[3], NumberStyles.Any, CultureInfo.InvariantCulture),
-                int.Parse(array[4], NumberStyles.Any, CultureInfo.InvariantCulture), array.Length > 5 && array[5] == "1", null);
+                int.Parse(fields[3], NumberStyles.Any, CultureInfo.InvariantCulture),
+                int.Parse(fields[4], NumberStyles.Any, CultureInfo.InvariantCulture), fields.Length > 5 && fields[5] == "1", null);
                 // The dangle fruit constructor sets its own type, so it is overwritten here or the
                 // object would load back as an ordinary dangle fruit.
                 abstractPhysicalObject.type = AbstractObjectType.DepthsFruit;
-                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 6);
+                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 6);
             }
             else if (abstractObjectType == AbstractObjectType.WalnutPiece)
             {
                 // Walnut pieces are plain objects with no consumable fields, so unrecognized
                 // attributes start right after the position.
                 abstractPhysicalObject = new AbstractPhysicalObject(world, abstractObjectType, null, pos, id);
-                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(array, 3);
+                abstractPhysicalObject.unrecognizedAttributes = SaveUtils.PopulateUnrecognizedStringAttrs(fields, 3);
             }
             if (abstractPhysicalObject != null)
             {
@@ -139,16 +139,16 @@ sealed partial class MoreFlora : BaseUnityPlugin
                 return abstractPhysicalObject;
             }
         }
-        catch (Exception value)
+        catch (Exception exception)
         {
             Custom.LogWarning(new string[]
             {
         "MoreFlora: [EXCEPTION] AbstractPhysicalObjectFromString:",
         objString,
         "--",
-        value.Message,
+        exception.Message,
         "--",
-        value.StackTrace
+        exception.StackTrace
             });
         }
         // Types this mod does not own, and strings that failed to parse, fall through to the
@@ -239,26 +239,26 @@ sealed partial class MoreFlora : BaseUnityPlugin
                 {
                     for (int j = 0; j < self.roomSettings.placedObjects.Count; j++)
                     {
-                        bool flag = false;
+                        bool inThisPass = false;
                         if (filterStep == 2 && self.roomSettings.placedObjects[j].deactivatedByWarpFilter)
                         {
                             self.roomSettings.placedObjects[j].active = true;
-                            flag = true;
+                            inThisPass = true;
                         }
                         else if (filterStep == 1)
                         {
-                            flag = true;
+                            inThisPass = true;
                         }
                         // Objects already brought into this room by a warp are skipped so they
                         // are not duplicated.
-                        if (flag && self.roomSettings.placedObjects[j].active && !self.CheckForWarpedObjects(j))
+                        if (inThisPass && self.roomSettings.placedObjects[j].active && !self.CheckForWarpedObjects(j))
                         {
                             // In story mode an item already eaten in this save is not respawned;
                             // other sessions always spawn it.
                             if (self.roomSettings.placedObjects[j].type == PlacedObjectType.Walnut && (!(self.game.session is StoryGameSession) || !(self.game.session as StoryGameSession).saveState.ItemConsumed(self.world, false, self.abstractRoom.index, j)))
                             {
-                                AbstractPhysicalObject entity = new AbstractConsumable(self.world, AbstractObjectType.WalnutShell, null, self.GetWorldCoordinate(self.roomSettings.placedObjects[j].pos), self.game.GetNewID(), self.abstractRoom.index, j, self.roomSettings.placedObjects[j].data as PlacedObject.ConsumableObjectData);
-                                (entity as AbstractConsumable).isConsumed = false;
+                                AbstractConsumable entity = new AbstractConsumable(self.world, AbstractObjectType.WalnutShell, null, self.GetWorldCoordinate(self.roomSettings.placedObjects[j].pos), self.game.GetNewID(), self.abstractRoom.index, j, self.roomSettings.placedObjects[j].data as PlacedObject.ConsumableObjectData);
+                                entity.isConsumed = false;
                                 self.abstractRoom.AddEntity(entity);
                                 // The origin links the entity back to its placed object so eating
                                 // it marks that slot as consumed.
@@ -266,11 +266,11 @@ sealed partial class MoreFlora : BaseUnityPlugin
                             }
                             if (self.roomSettings.placedObjects[j].type == PlacedObjectType.DepthsFruit && (!(self.game.session is StoryGameSession) || !(self.game.session as StoryGameSession).saveState.ItemConsumed(self.world, false, self.abstractRoom.index, j)))
                             {
-                                AbstractPhysicalObject entity = new DangleFruit.AbstractDangleFruit(self.world, null, self.GetWorldCoordinate(self.roomSettings.placedObjects[j].pos), self.game.GetNewID(), self.abstractRoom.index, j, false, self.roomSettings.placedObjects[j].data as PlacedObject.ConsumableObjectData);
+                                AbstractConsumable entity = new DangleFruit.AbstractDangleFruit(self.world, null, self.GetWorldCoordinate(self.roomSettings.placedObjects[j].pos), self.game.GetNewID(), self.abstractRoom.index, j, false, self.roomSettings.placedObjects[j].data as PlacedObject.ConsumableObjectData);
                                 // The constructor sets the dangle fruit type, so it is replaced to
                                 // keep the fruit recognizable as a depths fruit.
                                 entity.type = AbstractObjectType.DepthsFruit;
-                                (entity as AbstractConsumable).isConsumed = false;
+                                entity.isConsumed = false;
                                 self.abstractRoom.AddEntity(entity);
                                 entity.placedObjectOrigin = self.SetAbstractRoomAndPlacedObjectNumber(self.abstractRoom.name, j);
                             }
@@ -338,7 +338,7 @@ sealed partial class MoreFlora : BaseUnityPlugin
         {
             // The original does not know these types, so the representation is built here and
             // added to both node lists.
-            placedObjectRepresentation = new DevInterface.ConsumableRepresentation(self.owner, string.Concat(tp) + "_Rep", self, pObj, string.Concat(tp));
+            placedObjectRepresentation = new DevInterface.ConsumableRepresentation(self.owner, tp + "_Rep", self, pObj, tp.ToString());
         }
         if (placedObjectRepresentation != null)
         {
