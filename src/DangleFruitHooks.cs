@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SegStalk = DangleFruit.Stalk;
 using UnityEngine;
 
 namespace MoreFlora;
@@ -15,7 +14,7 @@ internal static class DangleFruitHooks
 	/// Stalks built for depths fruit, so stalk hooks can tell them apart after the fruit has
 	/// detached. Entries are added in Stalk_ctor and never removed here.
 	/// </summary>
-	public static List<SegStalk> depthsStalks;
+	public static List<DangleFruit.Stalk> depthsStalks;
 
 	public static void OnEnable()
 	{
@@ -39,9 +38,9 @@ internal static class DangleFruitHooks
 	private static void PhysicalObject_HitByExplosion(On.PhysicalObject.orig_HitByExplosion orig, PhysicalObject self, float hitFac, Explosion explosion, int hitChunk)
 	{
 		orig(self, hitFac, explosion, hitChunk);
-		if (hitFac > 0 && self is DangleFruit && (self as DangleFruit).stalk != null && IsDepthsFruit(self as DangleFruit))
+		if (hitFac > 0 && self is DangleFruit fruit && fruit.stalk != null && IsDepthsFruit(fruit))
 		{
-			(self as DangleFruit).stalk.releaseCounter = 2;
+			fruit.stalk.releaseCounter = 2;
 		}
 	}
 
@@ -96,32 +95,32 @@ internal static class DangleFruitHooks
 		orig(self, sLeaser, rCam, timeStacker, camPos);
 		if (depthsStalks.Contains(self))
 		{
-			Vector2 vector = self.stuckPos;
-			float num = 4.5f;
+			Vector2 prev = self.stuckPos;
+			float prevWidth = 4.5f;
 			for (int i = 0; i < self.segs.GetLength(0); i++)
 			{
-				float num2 = 1.25f;
-				Vector2 vector2 = Vector2.Lerp(self.segs[i, 1], self.segs[i, 0], timeStacker);
+				float width = 1.25f;
+				Vector2 next = Vector2.Lerp(self.segs[i, 1], self.segs[i, 0], timeStacker);
 				if (i == self.segs.GetLength(0) - 1 && self.fruit != null)
 				{
-					vector2 = Vector2.Lerp(self.fruit.firstChunk.lastPos, self.fruit.firstChunk.pos, timeStacker);
+					next = Vector2.Lerp(self.fruit.firstChunk.lastPos, self.fruit.firstChunk.pos, timeStacker);
 				}
-				Vector2 normalized = (vector - vector2).normalized;
-				Vector2 vector3 = RWCustom.Custom.PerpendicularVector(normalized);
+				Vector2 normalized = (prev - next).normalized;
+				Vector2 perpendicularVector = RWCustom.Custom.PerpendicularVector(normalized);
 				if (i < self.segs.GetLength(0) - 1)
 				{
 					// Sway shrinks with distance from the previous point: full 4 at connRad, none
 					// at 5 times connRad.
-					vector2 += (normalized * self.displacements[i].y + vector3 * self.displacements[i].x) * RWCustom.Custom.LerpMap(Vector2.Distance(vector, vector2), self.connRad, self.connRad * 5f, 4f, 0f);
+					next += (normalized * self.displacements[i].y + perpendicularVector * self.displacements[i].x) * RWCustom.Custom.LerpMap(Vector2.Distance(prev, next), self.connRad, self.connRad * 5f, 4f, 0f);
 				}
 				// Snaps to pixel centres, e.g. 10.7 becomes 10.5.
-				vector2 = new Vector2(Mathf.Floor(vector2.x) + 0.5f, Mathf.Floor(vector2.y) + 0.5f);
-				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4, vector - vector3 * num - camPos);
-				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 1, vector + vector3 * num - camPos);
-				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 2, vector2 - vector3 * num2 - camPos);
-				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 3, vector2 + vector3 * num2 - camPos);
-				vector = vector2;
-				num = num2;
+				next = new Vector2(Mathf.Floor(next.x) + 0.5f, Mathf.Floor(next.y) + 0.5f);
+				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4, prev - perpendicularVector * prevWidth - camPos);
+				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 1, prev + perpendicularVector * prevWidth - camPos);
+				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 2, next - perpendicularVector * width - camPos);
+				(sLeaser.sprites[0] as TriangleMesh).MoveVertice(i * 4 + 3, next + perpendicularVector * width - camPos);
+				prev = next;
+				prevWidth = width;
 			}
 		}
 	}
@@ -198,14 +197,12 @@ internal static class DangleFruitHooks
 		{
 			for (int i = 0; i < 2; i++)
 			{
-				Vector2 v = Vector2.Lerp(self.firstChunk.lastPos, self.firstChunk.pos, timeStacker);
-				Vector2 v2 = Vector3.Slerp(self.lastRotation, self.rotation, timeStacker);
-				Vector2 v3 = Vector2.zero;
-				Vector2 v4 = v2;
-				sLeaser.sprites[i].x = v.x - camPos.x + v3.x;
-				sLeaser.sprites[i].y = v.y - camPos.y + v3.y;
-				sLeaser.sprites[i].rotation = RWCustom.Custom.VecToDeg(v4);
-				(sLeaser.sprites[i] as FSprite).element = Futile.atlasManager.GetElementWithName("DepthsFruit" + (i % 2 == 0 ? "B" : "A") + RWCustom.Custom.IntClamp(5 - self.bites, 0, 4));
+				Vector2 pos = Vector2.Lerp(self.firstChunk.lastPos, self.firstChunk.pos, timeStacker);
+				Vector2 rotation = Vector3.Slerp(self.lastRotation, self.rotation, timeStacker);
+				sLeaser.sprites[i].x = pos.x - camPos.x;
+				sLeaser.sprites[i].y = pos.y - camPos.y;
+				sLeaser.sprites[i].rotation = RWCustom.Custom.VecToDeg(rotation);
+				sLeaser.sprites[i].element = Futile.atlasManager.GetElementWithName("DepthsFruit" + (i % 2 == 0 ? "B" : "A") + RWCustom.Custom.IntClamp(5 - self.bites, 0, 4));
 				if (i % 2 == 1)
 				{
 					if (self.blink > 0 && UnityEngine.Random.value < 0.5f)
@@ -222,7 +219,7 @@ internal static class DangleFruitHooks
 			Vector2 spriteDirection = RWCustom.Custom.DegToVec(sLeaser.sprites[0].rotation) * -3f;
 			sLeaser.sprites[2].x = sLeaser.sprites[0].x + spriteDirection.x;
 			sLeaser.sprites[2].y = sLeaser.sprites[0].y + spriteDirection.y;
-			(sLeaser.sprites[2] as FSprite).element = Futile.atlasManager.GetElementWithName("Futile_White");
+			sLeaser.sprites[2].element = Futile.atlasManager.GetElementWithName("Futile_White");
 			sLeaser.sprites[2].color = RainWorld.SaturatedGold;
 		}
 	}
@@ -268,7 +265,7 @@ internal static class DangleFruitHooks
 			for (int i = 0; i < self.segs.GetLength(0); i++)
 			{
 				// A single segment starts at the anchor instead of dividing 0 by 0.
-				float f = (float)i / (float)Math.Max(1, self.segs.GetLength(0) - 1);
+				float f = i / (float)Math.Max(1, self.segs.GetLength(0) - 1);
 				self.segs[i, 0] = Vector2.Lerp(self.stuckPos, fruitPos, f);
 				self.segs[i, 1] = self.segs[i, 0];
 			}
