@@ -79,30 +79,28 @@ public class WalnutPiece : PlayerCarryableItem, IDrawable, IPlayerEdible
 			{
 				scale = this.size
 			};
-			sLeaser.sprites[i].scaleX = sLeaser.sprites[i].scaleX * (float)this.flip;
+			sLeaser.sprites[i].scaleX = sLeaser.sprites[i].scaleX * this.flip;
 		}
 		this.AddToContainer(sLeaser, rCam, null);
 	}
 
 	public void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
 	{
-		Vector2 v = Vector2.Lerp(base.firstChunk.lastPos, base.firstChunk.pos, timeStacker);
-		Vector2 v2 = Vector3.Slerp(this.lastRotation, this.rotation, timeStacker);
+		Vector2 pos = Vector2.Lerp(base.firstChunk.lastPos, base.firstChunk.pos, timeStacker);
+		Vector2 rotation = Vector3.Slerp(this.lastRotation, this.rotation, timeStacker);
 		this.lastDarkness = this.darkness;
 		// Palette is only reapplied when darkness changes, which keeps the per-frame cost down.
-		this.darkness = rCam.room.Darkness(v) * (1f - rCam.room.LightSourceExposure(v));
+		this.darkness = rCam.room.Darkness(pos) * (1f - rCam.room.LightSourceExposure(pos));
 		if (this.darkness != this.lastDarkness)
 		{
 			this.ApplyPalette(sLeaser, rCam, rCam.currentPalette);
 		}
-		Vector2 v3 = Vector2.zero;
-		Vector2 v4 = v2;
 		for (int i = 0; i < sLeaser.sprites.Length; i++)
 		{
-			sLeaser.sprites[i].x = v.x - camPos.x + v3.x;
-			sLeaser.sprites[i].y = v.y - camPos.y + v3.y;
-			sLeaser.sprites[i].rotation = RWCustom.Custom.VecToDeg(v4);
-			(sLeaser.sprites[i] as FSprite).element = Futile.atlasManager.GetElementWithName("WalnutFood" + (i % 2 == 0 ? "A" : "B") + RWCustom.Custom.IntClamp(3 - this.bites, 0, 2));
+			sLeaser.sprites[i].x = pos.x - camPos.x;
+			sLeaser.sprites[i].y = pos.y - camPos.y;
+			sLeaser.sprites[i].rotation = RWCustom.Custom.VecToDeg(rotation);
+			sLeaser.sprites[i].element = Futile.atlasManager.GetElementWithName("WalnutFood" + (i % 2 == 0 ? "A" : "B") + RWCustom.Custom.IntClamp(3 - this.bites, 0, 2));
 			if (i % 2 == 1)
 			{
 				if (this.blink > 0 && UnityEngine.Random.value < 0.5f)
