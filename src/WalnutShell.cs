@@ -107,21 +107,21 @@ namespace MoreFlora
             // slightly down plus a random share of vel.
             for(int i = 0; i < 2; i++)
             {
-                int id = i == 0 ? -1 : 1;
+                int side = i == 0 ? -1 : 1;
                 AbstractPhysicalObject piece = new(room.world, AbstractObjectType.WalnutPiece, null, abstractPhysicalObject.pos, room.game.GetNewID());
                 room.abstractRoom.AddEntity(piece);
                 piece.RealizeInRoom();
                 WalnutPiece realizedPiece = piece.realizedObject as WalnutPiece;
-                realizedPiece.firstChunk.HardSetPosition(firstChunk.pos + new Vector2(id * 3, 0));
-                realizedPiece.firstChunk.vel = (Custom.RNV() + new Vector2(id * 0.5f, -0.5f)).normalized * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f);
+                realizedPiece.firstChunk.HardSetPosition(firstChunk.pos + new Vector2(side * 3, 0));
+                realizedPiece.firstChunk.vel = (Custom.RNV() + new Vector2(side * 0.5f, -0.5f)).normalized * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f);
             }
             // Two cosmetic halves mirror the real pieces; flip and start rotation near 180 follow
             // the side, and their colour takes at most half of freezeColor.
             for(int i = 0; i < 2; i++)
             {
-                int id = i == 0 ? -1 : 1;
-                WalnutDebris dbr = new(firstChunk.pos + new Vector2(id * 3, 0), (Custom.RNV() + new Vector2(id * 0.5f, -0.5f)).normalized * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(color, freezeColor, Mathf.Clamp(freezingCounter * 0.5f, 0f, 0.5f)), size * 1.1f * Random.Range(0.9f, 1.1f), id, "WalnutHalf" + (UnityEngine.Random.Range(0, 2) == 0 ? "A" : "B"), UnityEngine.Random.Range(170f, 190f) * id);
-                room.AddObject(dbr);
+                int side = i == 0 ? -1 : 1;
+                WalnutDebris debris = new(firstChunk.pos + new Vector2(side * 3, 0), (Custom.RNV() + new Vector2(side * 0.5f, -0.5f)).normalized * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(color, freezeColor, Mathf.Clamp(freezingCounter * 0.5f, 0f, 0.5f)), size * 1.1f * Random.Range(0.9f, 1.1f), side, "WalnutHalf" + (UnityEngine.Random.Range(0, 2) == 0 ? "A" : "B"), UnityEngine.Random.Range(170f, 190f) * side);
+                room.AddObject(debris);
             }
             int count = UnityEngine.Random.Range(3,7);
             // Three to six small bits spread vertically from +7.5 to -7.5 scaled by size; sprite A
@@ -131,8 +131,8 @@ namespace MoreFlora
                 string sprite = "A";
                 if (UnityEngine.Random.Range(0,3) == 0) { sprite = "B";} else
                 if (UnityEngine.Random.Range(0,3) == 0) { sprite = "C";} 
-                WalnutDebris dbr = new(firstChunk.pos + new Vector2(0, (7.5f - ((float)i / (float)count) * 15f) * size), Custom.RNV() * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(color, freezeColor, Mathf.Clamp(freezingCounter * 0.5f, 0f, 0.5f)), size * Random.Range(1f, 2f), Random.Range(0, 2) == 0 ? 1 : -1, "WalnutBit" + sprite, UnityEngine.Random.Range(0f, 360f));
-                room.AddObject(dbr);
+                WalnutDebris debris = new(firstChunk.pos + new Vector2(0, (7.5f - (i / (float)count) * 15f) * size), Custom.RNV() * UnityEngine.Random.Range(0.5f, 1.5f) + vel * UnityEngine.Random.Range(0.5f, 1f), Color.Lerp(color, freezeColor, Mathf.Clamp(freezingCounter * 0.5f, 0f, 0.5f)), size * Random.Range(1f, 2f), Random.Range(0, 2) == 0 ? 1 : -1, "WalnutBit" + sprite, UnityEngine.Random.Range(0f, 360f));
+                room.AddObject(debris);
             }
             Destroy();       
         }
@@ -222,8 +222,8 @@ namespace MoreFlora
                 // Roots only grow where there is a background wall or the pixel is not sky.
                 if (room.GetTile(attachedPos).wallbehind || rCam.PixelColorAtCoordinate(this.firstChunk.pos) != rCam.currentPalette.skyColor)
                 {
-                    WalnutRoots rts = new(attachedPos, room, abstractPhysicalObject.ID,room.GetTile(attachedPos).wallbehind);
-                    room.AddObject(rts);
+                    WalnutRoots roots = new(attachedPos, room, abstractPhysicalObject.ID,room.GetTile(attachedPos).wallbehind);
+                    room.AddObject(roots);
                 }
             }
             Vector2 displayPos = Vector2.Lerp(firstChunk.lastPos, firstChunk.pos, timeStacker);
@@ -234,11 +234,10 @@ namespace MoreFlora
             {
                 ApplyPalette(sLeaser, rCam, rCam.currentPalette);
             }
-            Vector2 offset = Vector2.zero;
             for (int i = 0; i < sLeaser.sprites.Length; i++)
             {
-                sLeaser.sprites[i].x = displayPos.x - camPos.x + offset.x;
-                sLeaser.sprites[i].y = displayPos.y - camPos.y + offset.y;
+                sLeaser.sprites[i].x = displayPos.x - camPos.x;
+                sLeaser.sprites[i].y = displayPos.y - camPos.y;
                 // Scale pulses by up to 2.5 percent.
                 sLeaser.sprites[i].scale = this.size * (1 + 0.025f * Mathf.Sin(this.pulse * Mathf.PI));
                 sLeaser.sprites[i].rotation = this.baseRotation + this.offsetRotation;
@@ -341,8 +340,8 @@ namespace MoreFlora
                 if (!Custom.DistLess(lastPos, pos, 3f) && room.GetTile(pos).Solid && !room.GetTile(lastPos).Solid)
                 {
 
-                    IntVector2? intVector = SharedPhysics.RayTraceTilesForTerrainReturnFirstSolid(room, room.GetTilePosition(lastPos), room.GetTilePosition(pos));
-                    FloatRect floatRect = Custom.RectCollision(pos, lastPos, room.TileRect(intVector.Value).Grow(2f));
+                    IntVector2? solidTile = SharedPhysics.RayTraceTilesForTerrainReturnFirstSolid(room, room.GetTilePosition(lastPos), room.GetTilePosition(pos));
+                    FloatRect floatRect = Custom.RectCollision(pos, lastPos, room.TileRect(solidTile.Value).Grow(2f));
                     pos = floatRect.GetCorner(FloatRect.CornerLabel.D);
                     var collided = false;
                     if (floatRect.GetCorner(FloatRect.CornerLabel.B).x < 0f)
@@ -482,10 +481,9 @@ namespace MoreFlora
                     Vector2 anchor = this.pos;
                     this.positions = new Vector2[Random.Range(6, 10)][];
                     Vector2 posStart = this.pos;
-                    Vector2 previousAnchor = posStart;
                     for (int i = 0; i < this.positions.GetLength(0); i++)
                     {
-                        anchor = previousAnchor;
+                        anchor = posStart;
                         // Later branches may have more points: at most 1 to 9 depending on branch
                         // index.
                         this.positions[i] = new Vector2[Random.Range(1 + Mathf.FloorToInt(3 * (i / (float)this.positions.GetLength(0))), 2 + Mathf.FloorToInt(8 * (i / (float)this.positions.GetLength(0))))];
