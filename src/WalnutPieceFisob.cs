@@ -25,9 +25,7 @@ internal sealed class WalnutPieceFisob : Fisob
     public override AbstractPhysicalObject Parse(World world, EntitySaveData saveData, SandboxUnlock unlock)
     {
         // Pieces carry no extra state, so a plain abstract object is enough.
-        var awo = new AbstractPhysicalObject(world, AbstractObjectType.WalnutPiece, null, saveData.Pos, saveData.ID);
-
-        return awo;
+        return new AbstractPhysicalObject(world, AbstractObjectType.WalnutPiece, null, saveData.Pos, saveData.ID);
     }
 
     public override ItemProperties? Properties(PhysicalObject forObject) => properties;

@@ -28,9 +28,7 @@ internal sealed class WalnutShellFisob : Fisob
     {
         // Placed-object indices of -1 mean sandbox shells have no editor placement, so PlaceInRoom
         // anchors them on their tile.
-        var awo = new AbstractConsumable(world, AbstractObjectType.WalnutShell, null, saveData.Pos, saveData.ID, -1, -1, null);
-
-        return awo;
+        return new AbstractConsumable(world, AbstractObjectType.WalnutShell, null, saveData.Pos, saveData.ID, -1, -1, null);
     }
 
     public override ItemProperties? Properties(PhysicalObject forObject) => properties;
